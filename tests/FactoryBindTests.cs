@@ -1,4 +1,3 @@
-using Lorrovex.Nexus.Client.View;
 using Xunit;
 
 namespace Lorrovex.Nexus.Client.View.Tests;
