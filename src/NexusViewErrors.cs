@@ -1,4 +1,7 @@
 using System;
+using Lorrovex.Nexus.Abstractions;
+using Lorrovex.Nexus.Domain;
+using Robotico.Result;
 
 namespace Lorrovex.Nexus.Client.View;
 
@@ -17,15 +20,15 @@ public static class NexusViewErrors
 /// </summary>
 internal static class NexusViewGuard
 {
-    public static Robotico.Result.Result RequireToken(string? value, string what)
+    public static Result RequireToken(string? value, string what)
     {
         // Null, empty and all-whitespace values all count as missing, so callers may Trim after
         // this passes.
         if (string.IsNullOrWhiteSpace(value))
-            return Lorrovex.Nexus.Abstractions.NexusResult.Fail(
+            return NexusResult.Fail(
                 $"NXS_VIEW_INVALID: {what} is required",
                 NexusViewErrors.Code);
-        return Robotico.Result.Result.Success();
+        return Result.Success();
     }
 
     /// <summary>
@@ -38,35 +41,32 @@ internal static class NexusViewGuard
     /// The two trailing nulls leave the other list options unset; only skip and limit come from the
     /// caller.
     /// </summary>
-    public static Lorrovex.Nexus.Domain.AdminListRequest Page(int skip, int limit)
-        => Lorrovex.Nexus.Domain.AdminListRequest.Normalize(
+    public static AdminListRequest Page(int skip, int limit)
+        => AdminListRequest.Normalize(
             skip,
             limit,
             null,
             null);
 
-    public static Robotico.Result.Result<Lorrovex.Nexus.Abstractions.NexusConnectionUri.Parsed> Bind(
+    public static Result<NexusConnectionUri.Parsed> Bind(
         string connectionUri,
         string expectedScheme)
     {
         // A parse failure is returned as is, keeping its own error rather than an NXS_VIEW one.
-        var parsed = Lorrovex.Nexus.Abstractions.NexusConnectionUri.TryParse(connectionUri);
+        var parsed = NexusConnectionUri.TryParse(connectionUri);
         if (!parsed.IsSuccess(out var value, out var err))
-            return Lorrovex.Nexus.Abstractions.NexusResult.Fail<
-                Lorrovex.Nexus.Abstractions.NexusConnectionUri.Parsed>(err!);
+            return NexusResult.Fail<NexusConnectionUri.Parsed>(err!);
         // The got value is quoted so an empty or padded scheme stays visible in the message.
         if (!string.Equals(value!.Scheme, expectedScheme, StringComparison.Ordinal))
-            return Lorrovex.Nexus.Abstractions.NexusResult.Fail<
-                Lorrovex.Nexus.Abstractions.NexusConnectionUri.Parsed>(
+            return NexusResult.Fail<NexusConnectionUri.Parsed>(
                 $"NXS_VIEW_SCHEME: expected {expectedScheme}, got '{value.Scheme}'",
                 NexusViewErrors.Code);
         // Checked here too so the constructors' database check never throws for a URI that passed
         // Bind.
         if (string.IsNullOrWhiteSpace(value.Database))
-            return Lorrovex.Nexus.Abstractions.NexusResult.Fail<
-                Lorrovex.Nexus.Abstractions.NexusConnectionUri.Parsed>(
+            return NexusResult.Fail<NexusConnectionUri.Parsed>(
                 "NXS_VIEW_DATABASE: connection URI must include a logical database path",
                 NexusViewErrors.Code);
-        return Robotico.Result.Result.Success(value);
+        return Result.Success(value);
     }
 }
